@@ -118,7 +118,7 @@ namespace ValvaVan
                 {
                     BinaryReader br = new BinaryReader(ms);
         
-                    app_h_file firmware = (app_h_file)PDOlzsFile.ReadStruct(ms, typeof(app_h_file));
+                    app_h_file firmware = (app_h_file)PanelFlashReader.ReadStruct(ms, typeof(app_h_file));
                     
                     foreach (FieldInfo fi in firmware.GetType().GetFields())
                     {
@@ -156,7 +156,7 @@ namespace ValvaVan
                 {
                     BinaryReader br = new BinaryReader(ms);
 
-                    app_h_file firmware = (app_h_file)PDOlzsFile.ReadStruct(ms, typeof(app_h_file));
+                    app_h_file firmware = (app_h_file)PanelFlashReader.ReadStruct(ms, typeof(app_h_file));
                     this.FirmwareModel = firmware.compressed_header.app_name.Split(' ')[0];
                     this.FirmwareVersion = firmware.compressed_header.app_name.Split(' ')[1];
                     this.FirmwareDate = firmware.compressed_header.date;
@@ -233,7 +233,7 @@ namespace ValvaVan
                 {
                     BinaryReader br = new BinaryReader(ms);
 
-                    firmware_nullable = (app_h_file)PDOlzsFile.ReadStruct(ms, typeof(app_h_file));
+                    firmware_nullable = (app_h_file)PanelFlashReader.ReadStruct(ms, typeof(app_h_file));
                     app_h_file firmware = (app_h_file)firmware_nullable;
                     this.FirmwareModel = firmware.compressed_header.app_name.Split(' ')[0];
                     this.FirmwareVersion = firmware.compressed_header.app_name.Split(' ')[1];
