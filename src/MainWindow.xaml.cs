@@ -139,8 +139,8 @@ namespace ValvaVan
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             this.Filename = "C:\\src\\Fenrevel\\sm_panel.lzs";
-            this.DataContext=this;
             URI = "192.168.0.197";            
+            this.DataContext=this;
         }
 
         private void LoadFirmwareFile()
@@ -181,7 +181,13 @@ namespace ValvaVan
 
         private void Button_Browse_Click(object sender, RoutedEventArgs e)
         {
-
+            Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
+            dialog.Filter = "Firmware files (*.lzs)|*.lzs";
+            if (dialog.ShowDialog() == true)
+            {
+                Filename = dialog.FileName;
+                NotifyPropertyChanged("Filename");
+            }
         }
 
 
@@ -247,6 +253,8 @@ namespace ValvaVan
                 }
 
                 this.StatusConnectionResponse = "Connecting";
+                NotifyPropertyChanged("StatusConnectionResponse");
+                DoEventsHelper.DoEvents();
                 PanelVersionInfo info = GetPanelVersionFromPanel();
                 StatusPanelModel = info.Model;
                 NotifyPropertyChanged("StatusPanelModel");
@@ -288,7 +296,7 @@ namespace ValvaVan
 
                 string s = File.ReadAllText(remotefilename);
 
-                if ( !s.Contains("Jumping to boot") )
+                if ( s.Contains("Jumping to boot") )
                 {
                     this.StatusConnectionResponse = "Success: " + s;
                     NotifyPropertyChanged("StatusConnectionResponse");
@@ -308,6 +316,8 @@ namespace ValvaVan
                 // Success connecting. Delay 10 seconds 
 
                 this.StatusUpdateFirmware = "Delaying 10 seconds";
+                NotifyPropertyChanged("StatusUpdateFirmware");
+                DoEventsHelper.DoEvents();
                 Thread.Sleep(10000);
 
                 // Erase the upgrade firmware area
@@ -324,8 +334,12 @@ namespace ValvaVan
                 remotefilename = "erase512.txt";
                 File.WriteAllText(localfilename, erasecommands);
                 this.StatusUpdateFirmware = "Erasing firmware";
+                NotifyPropertyChanged("StatusUpdateFirmware");
+                DoEventsHelper.DoEvents();
                 client.Put(localfilename, remotefilename, TFTPClient.Modes.Octet,null);
                 this.StatusUpdateFirmware = "Updating firmware";
+                NotifyPropertyChanged("StatusUpdateFirmware");
+                DoEventsHelper.DoEvents();
                 client.Put(System.IO.Path.GetFileName(Filename), Filename, TFTPClient.Modes.Octet, null);
 
                 // Done update
@@ -334,9 +348,13 @@ namespace ValvaVan
                 remotefilename = "jr.txt";
                 File.WriteAllText(localfilename, restartstring);
                 this.StatusUpdateFirmware = "Complete";
+                NotifyPropertyChanged("StatusUpdateFirmware");
                 this.StatusRestartingPanel = "Restarting panel";
+                NotifyPropertyChanged("StatusRestartingPanel");
+                DoEventsHelper.DoEvents();
                 client.Put(localfilename, remotefilename, TFTPClient.Modes.Octet, null);
                 this.StatusRestartingPanel = "Complete";
+                NotifyPropertyChanged("StatusRestartingPanel");
 
             }
             catch (Exception ex)
