@@ -19,6 +19,7 @@ namespace PanelStandIn
         private readonly string login;
         private readonly string folder;
         private readonly UdpClient listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 69));
+        private volatile bool stopped;
 
         public Panel(string model, string version, string user, string password, string folder)
         {
@@ -35,11 +36,15 @@ namespace PanelStandIn
         {
             try
             {
-                while (true)
+                while (!stopped)
                 {
                     IPEndPoint client = new IPEndPoint(IPAddress.Any, 0);
                     byte[] request = listener.Receive(ref client);
-                    Serve(request, client);
+                    // Closing the port can end the wait with an empty packet.
+                    if (!stopped)
+                    {
+                        Serve(request, client);
+                    }
                 }
             }
             catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException)
@@ -49,6 +54,7 @@ namespace PanelStandIn
 
         public void Dispose()
         {
+            stopped = true;
             listener.Close();
         }
 
