@@ -260,7 +260,7 @@ namespace ValvaVan
                 NotifyPropertyChanged("StatusPanelModel");
                 StatusPanelVersion = info.VersionAsString;
                 NotifyPropertyChanged("StatusPanelVersion");
-                decimal file_version = Decimal.Parse(FirmwareVersion.Replace("V", ""));
+                decimal file_version = Decimal.Parse(FirmwareVersion.Replace("V", ""), System.Globalization.CultureInfo.InvariantCulture);
 
                 this.StatusConnectionResponse = "Success";
                 NotifyPropertyChanged("StatusConnectionResponse");

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.Reflection;
 using System.ComponentModel;
+using System.Globalization;
 
 
 namespace ValvaVan
@@ -36,8 +37,8 @@ namespace ValvaVan
         }
         public String  ModelWBootStatus
         {
-            // Appends status tags, e.g. "PFC6030 [In Boot] [No App]"; InBoot and NoApp raise no
-            // change for this property.
+            // Appends status tags, e.g. "PFC6030 [In Boot] [No App]"; Model, InBoot and NoApp raise
+            // the change for this property.
             get 
             {
                 String ret = _Model;
@@ -82,7 +83,7 @@ namespace ValvaVan
         public bool InBoot
         {
             get { return _InBoot; }
-            set { if (_InBoot != value) { _InBoot = value; NotifyPropertyChanged(MethodBase.GetCurrentMethod().Name.Substring(4));} }
+            set { if (_InBoot != value) { _InBoot = value; NotifyPropertyChanged(MethodBase.GetCurrentMethod().Name.Substring(4)); NotifyPropertyChanged("ModelWBootStatus");} }
         }
        private bool _OldPanel = false;
         public bool OldPanel
@@ -95,7 +96,7 @@ namespace ValvaVan
         public bool NoApp
         {
             get { return _NoApp; }
-            set { if (_NoApp != value) { _NoApp = value; NotifyPropertyChanged(MethodBase.GetCurrentMethod().Name.Substring(4)); } }
+            set { if (_NoApp != value) { _NoApp = value; NotifyPropertyChanged(MethodBase.GetCurrentMethod().Name.Substring(4)); NotifyPropertyChanged("ModelWBootStatus"); } }
         }
 
         /// <summary>
@@ -111,9 +112,8 @@ namespace ValvaVan
                 s = s.Replace("\0", "");
                 s = s.Replace("V", "");
                 s = s.Replace(" ", "");
-                // decimal.Parse uses the current culture, so the decimal separator depends on
-                // locale.
-                Version = decimal.Parse(s);
+                // The panel always sends a '.' as the decimal separator, whatever the locale.
+                Version = decimal.Parse(s, CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -135,12 +135,12 @@ namespace ValvaVan
                 {
                     Model = loginResult.BootModelString;
                     // Minor is padded to two digits, so 1.5 becomes 1.05 and sorts below 1.10.
-                    Version = Decimal.Parse(String.Format("{0}.{1:00}", loginResult.BootVersion.Major, loginResult.BootVersion.Minor));
+                    Version = Decimal.Parse(String.Format("{0}.{1:00}", loginResult.BootVersion.Major, loginResult.BootVersion.Minor), CultureInfo.InvariantCulture);
                 }
                 else
                 {
                     Model = loginResult.ModelString;
-                    Version = Decimal.Parse(String.Format("{0}.{1:00}", loginResult.Version.Major, loginResult.Version.Minor));
+                    Version = Decimal.Parse(String.Format("{0}.{1:00}", loginResult.Version.Major, loginResult.Version.Minor), CultureInfo.InvariantCulture);
                 }
             }
             catch (Exception)

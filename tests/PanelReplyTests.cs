@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ValvaVan;
 using Xunit;
 
@@ -43,6 +44,26 @@ namespace ValvaVan.Tests
             Assert.Equal(1.02m, r32.Version);
 
             Assert.False(Parse("Login Successful\05670071 V1.2").OldPanel);
+        }
+
+        [Fact]
+        public void Versions_ParseWithADot_UnderACommaCulture()
+        {
+            CultureInfo saved = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.05m, Parse("Login Failed\0PFC6030 V1.5").Version);
+                Assert.Equal(1.02m, Parse("Login Successful\05670047 V1.2").Version);
+
+                PanelVersionInfo info = new PanelVersionInfo();
+                info.ParseFromVersionString("APP V 1.05");
+                Assert.Equal(1.05m, info.Version);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
+            }
         }
 
         [Fact]
