@@ -23,8 +23,8 @@ namespace ValvaVan
                 // reached memoryStream.
                 serializer.Serialize(writer, obj);
 
-                // GetBuffer can include unused trailing bytes beyond the written length.
-                using (var stream = new MemoryStream(memoryStream.GetBuffer()))
+                // ToArray holds only the written bytes, not the buffer's spare capacity.
+                using (var stream = new MemoryStream(memoryStream.ToArray()))
                 {
                     var formatter = new XmlSerializer(typeof(T));
                     return (T)formatter.Deserialize(stream);
