@@ -18,18 +18,18 @@ namespace ValvaVan.Tests
         [Fact]
         public void Load_ReadsModelVersionDateAndTimeFromTheLzsHeader()
         {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lzs");
+            byte[] lzs;
             using (MemoryStream file = new MemoryStream())
             {
                 file.Write(Text("PFC6030 V1.06", 32));
                 file.Write(Text("Dec 14 2026", 12));
                 file.Write(Text("10:20:30", 9));
                 file.Write(new byte[] { 0x1f, 0x8b, 0x55 });
-                File.WriteAllBytes(path, file.ToArray());
+                lzs = file.ToArray();
             }
 
-            // As MainWindow.LoadFirmwareFile reads it.
-            using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(path)))
+            // As MainWindow.LoadFirmwareFile reads the file's bytes.
+            using (MemoryStream ms = new MemoryStream(lzs))
             {
                 app_h_file firmware = (app_h_file)PanelFlashReader.ReadStruct(ms, typeof(app_h_file));
                 Assert.Equal("PFC6030", firmware.compressed_header.app_name.Split(' ')[0]);
@@ -37,7 +37,6 @@ namespace ValvaVan.Tests
                 Assert.Equal("Dec 14 2026", firmware.compressed_header.date);
                 Assert.Equal("10:20:30", firmware.compressed_header.time);
             }
-            File.Delete(path);
         }
 
         private static void Record(MemoryStream image, ushort type, byte[] body)
