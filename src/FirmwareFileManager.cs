@@ -145,12 +145,12 @@ namespace ValvaVan
         public bool IsRefreshRequired(string localSubfolder) {
             string newTOCFile = System.IO.File.ReadAllText(GetLocalTOCFilename("tmp"));
             string oldTOCFile = System.IO.File.ReadAllText(GetLocalTOCFilename());
-            bool refraeshRequired = false;
+            bool refreshRequired = false;
             if (newTOCFile != oldTOCFile) {
-                refraeshRequired = true;
+                refreshRequired = true;
                 PanelFirmwareUpdates updates = PanelFirmwareUpdates.ReadFromFile(GetLocalTOCFilename("tmp"));
             }
-            return refraeshRequired;
+            return refreshRequired;
         }
 
         /// <summary>
@@ -171,8 +171,8 @@ namespace ValvaVan
                     // match.
                     updates.ToList().ForEach(update => update.Panels = update.Panels.Select(n => n.ToUpper()).ToList());
 
-                    foreach (PanelSpecificFirmwareUpdate specifIc in updates) {
-                        specifIc.Panels.RemoveAll(n => !serialNumbers.Contains(n));
+                    foreach (PanelSpecificFirmwareUpdate specific in updates) {
+                        specific.Panels.RemoveAll(n => !serialNumbers.Contains(n));
                     }
                     // Entries left with no panels are dropped; ToList takes a copy first so
                     // removal does not alter the sequence being enumerated.

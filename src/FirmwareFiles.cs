@@ -71,17 +71,17 @@ namespace ValvaVan
                 using (MemoryStream mem = new MemoryStream(File.ReadAllBytes(filename)))
                 {
                     BinaryReader reader = new BinaryReader(mem);
-                    var oz = (app_h_file)PDOlzsFile.ReadStruct(mem, typeof(app_h_file));// gets the firmware file data file
+                    var firmware = (app_h_file)PDOlzsFile.ReadStruct(mem, typeof(app_h_file));// gets the firmware file data file
                     ret = new FirmwareFile();
                     ret.PanelVersionInfo = new PanelVersionInfo();
                     String partNumberString = "";
                     String versionString = "";
-                    PDOlzsFile.ReadSoftwarePartNumberAndVersion(oz, out partNumberString, out versionString);
+                    PDOlzsFile.ReadSoftwarePartNumberAndVersion(firmware, out partNumberString, out versionString);
                     // The version is parsed from app_name, not from versionString.
-                    ret.PanelVersionInfo.ParseFromVersionString(oz.compressed_header.app_name);
+                    ret.PanelVersionInfo.ParseFromVersionString(firmware.compressed_header.app_name);
                     ret.PanelVersionInfo.SoftwarePartNumber = partNumberString;
-                    ret.Date = oz.compressed_header.date;
-                    ret.Time = oz.compressed_header.time;
+                    ret.Date = firmware.compressed_header.date;
+                    ret.Time = firmware.compressed_header.time;
                     ret.FilePath = filename;
                 }
             }

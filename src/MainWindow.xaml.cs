@@ -308,9 +308,9 @@ namespace ValvaVan
                     throw new Exception(StatusConnectionResponse);
                 }
 
-                string capabilites = s.Replace("Jumping to boot ", "");
-                string model = capabilites.Split(' ')[0];
-                string version = capabilites.Split(' ')[1];
+                string capabilities = s.Replace("Jumping to boot ", "");
+                string model = capabilities.Split(' ')[0];
+                string version = capabilities.Split(' ')[1];
 
 
                 // Success connecting. Delay 10 seconds 
