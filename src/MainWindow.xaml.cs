@@ -196,13 +196,13 @@ namespace ValvaVan
             PanelVersionInfo versioninfo = new PanelVersionInfo();
  
             TFTPClient v = new TFTPClient(URI);
-            string localfilename = "foo.txt";
+            string remotefilename = "foo.txt";
             
-            string remotefilename = "ver.txt";
+            string localfilename = "ver.txt";
             
-            v.Get(localfilename,remotefilename,TFTPClient.Modes.Octet);
+            v.Get(remotefilename,localfilename,TFTPClient.Modes.Octet);
             
-            string s = File.ReadAllText(remotefilename);
+            string s = File.ReadAllText(localfilename);
 
             versioninfo.ParseFromString(s);
 
@@ -289,12 +289,12 @@ namespace ValvaVan
 
                 TFTPClient client = new TFTPClient(URI);
                 
-                string localfilename = UserName + "_" + Password + ".Fenrevel_update";
-                string remotefilename = "loginresult.txt";
+                string remotefilename = UserName + "_" + Password + ".Fenrevel_update";
+                string localfilename = "loginresult.txt";
 
-                client.Get(localfilename, remotefilename, TFTPClient.Modes.Octet);
+                client.Get(remotefilename, localfilename, TFTPClient.Modes.Octet);
 
-                string s = File.ReadAllText(remotefilename);
+                string s = File.ReadAllText(localfilename);
 
                 if ( s.Contains("Jumping to boot") )
                 {
@@ -336,7 +336,7 @@ namespace ValvaVan
                 this.StatusUpdateFirmware = "Erasing firmware";
                 NotifyPropertyChanged("StatusUpdateFirmware");
                 DoEventsHelper.DoEvents();
-                client.Put(localfilename, remotefilename, TFTPClient.Modes.Octet,null);
+                client.Put(remotefilename, localfilename, TFTPClient.Modes.Octet,null);
                 this.StatusUpdateFirmware = "Updating firmware";
                 NotifyPropertyChanged("StatusUpdateFirmware");
                 DoEventsHelper.DoEvents();
@@ -352,7 +352,7 @@ namespace ValvaVan
                 this.StatusRestartingPanel = "Restarting panel";
                 NotifyPropertyChanged("StatusRestartingPanel");
                 DoEventsHelper.DoEvents();
-                client.Put(localfilename, remotefilename, TFTPClient.Modes.Octet, null);
+                client.Put(remotefilename, localfilename, TFTPClient.Modes.Octet, null);
                 this.StatusRestartingPanel = "Complete";
                 NotifyPropertyChanged("StatusRestartingPanel");
 
