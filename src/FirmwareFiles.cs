@@ -32,10 +32,9 @@ namespace ValvaVan
 
                     if(!skipAdd)
                     {
-                        FirmwareFile temp = new FirmwareFile();
                         // A deep copy is needed so each entry has its own PanelVersionInfo;
                         // setting Model on the shared object would relabel every entry.
-                        temp = Utils.DeepCopy(file);
+                        FirmwareFile temp = Utils.DeepCopy(file);
                         temp.PanelVersionInfo.Model = model.Key;
                         Add(temp);
                     }
@@ -70,7 +69,6 @@ namespace ValvaVan
             {
                 using (MemoryStream mem = new MemoryStream(File.ReadAllBytes(filename)))
                 {
-                    BinaryReader reader = new BinaryReader(mem);
                     var firmware = (app_h_file)PDOlzsFile.ReadStruct(mem, typeof(app_h_file));// gets the firmware file data file
                     ret = new FirmwareFile();
                     ret.PanelVersionInfo = new PanelVersionInfo();

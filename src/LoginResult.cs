@@ -29,7 +29,7 @@ namespace ValvaVan
         }
         public double BootVersionDouble {
             // Minor is taken as tenths, so version 3.4 yields 3.4.
-            get { return BootVersion.Major + (((double)BootVersion.Minor) / 10.0); }
+            get { return BootVersion.Major + (BootVersion.Minor / 10.0); }
         }
         public bool OldPanel { get; }
 
@@ -39,7 +39,7 @@ namespace ValvaVan
             get { return string.Format("{0}.{1}", Version.Major, Version.Minor); }
         }
         public double VersionDouble {
-            get { return Version.Major + (((double)Version.Minor) / 10.0); }
+            get { return Version.Major + (Version.Minor / 10.0); }
         }
         public bool NoApp { get; }
 

@@ -116,8 +116,6 @@ namespace ValvaVan
             {
                 using (MemoryStream ms = new MemoryStream(File.ReadAllBytes("C:\\src\\Fenrevel\\sm_panel.lzs")))
                 {
-                    BinaryReader br = new BinaryReader(ms);
-        
                     app_h_file firmware = (app_h_file)PanelFlashReader.ReadStruct(ms, typeof(app_h_file));
                     
                     foreach (FieldInfo fi in firmware.GetType().GetFields())
@@ -154,8 +152,6 @@ namespace ValvaVan
             {
                 using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(Filename)))
                 {
-                    BinaryReader br = new BinaryReader(ms);
-
                     app_h_file firmware = (app_h_file)PanelFlashReader.ReadStruct(ms, typeof(app_h_file));
                     this.FirmwareModel = firmware.compressed_header.app_name.Split(' ')[0];
                     this.FirmwareVersion = firmware.compressed_header.app_name.Split(' ')[1];
@@ -237,8 +233,6 @@ namespace ValvaVan
                 app_h_file? firmware_nullable = null;
                 using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(Filename)))
                 {
-                    BinaryReader br = new BinaryReader(ms);
-
                     firmware_nullable = (app_h_file)PanelFlashReader.ReadStruct(ms, typeof(app_h_file));
                     app_h_file firmware = (app_h_file)firmware_nullable;
                     this.FirmwareModel = firmware.compressed_header.app_name.Split(' ')[0];

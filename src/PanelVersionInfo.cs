@@ -59,8 +59,8 @@ namespace ValvaVan
         {
             get { return _Version; }
             set 
-            {  decimal?  newVal = value;
-                if (_Version != newVal)
+            {
+                if (_Version != value)
                 {
                     _Version = value;
                     NotifyPropertyChanged(MethodBase.GetCurrentMethod().Name.Substring(4));
